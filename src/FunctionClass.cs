@@ -47,7 +47,7 @@ public class FunctionClass
     {
         try
         {
-            con = new SqlConnection("Server=192.168.1.30;Database=webcrm;User Id=sa;Password =<password>");
+            con = new SqlConnection(System.Configuration.ConfigurationManager.ConnectionStrings["webcrm"].ConnectionString);
 			con.Open();
         }
         catch (SqlException se1)
@@ -655,9 +655,9 @@ public class FunctionClass
         DataColumn dcPara = dtPara.Columns.Add(columnName);
         dcPara.SetOrdinal(0);
 
-        for (int i = seed; i <= dtPara.Rows.Count; i += increment)
+        for (int i = 0; i < dtPara.Rows.Count; i++)
         {
-            dtPara.Rows[i - 1][0] = i;
+            dtPara.Rows[i][0] = seed + i * increment;
         }
         return dtPara;
     }
