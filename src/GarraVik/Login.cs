@@ -66,6 +66,7 @@ namespace GarraVik {
                 int intDefaultCampaignId = FunctionClassObj.ExecuteScalar("SELECT Campaign_Id FROM Campaign_Master WHERE Default_Campaign = 1 AND Process_Id = '" + FunctionClassObj.StringToInt(Process_Id.SelectedValue.ToString()) + "' AND ((StartDate <= CONVERT(varchar(10),GETDATE(),101) AND EndDate >= CONVERT(varchar(10),GETDATE(),101)) OR  Campaign_Master.Type = 'Inbound')");
 
                 if (intDefaultCampaignId > 0) {
+                    Campaign_Id.ClearSelected();
                     Campaign_Id.SelectedValue = intDefaultCampaignId;
                     if (Campaign_Id.SelectedIndex > 0) {
                         Campaign_Id.Enabled = false;
@@ -206,15 +207,17 @@ namespace GarraVik {
                     Dt = FunctionClassObj.GetData("SELECT Pid,Campaign_Id FROM Admin_Agent_Master WHERE Agent_Name = '" + Login_Name.Text.Trim().Replace("'", "") + "' AND Pid <> 0 ");
                     if (Dt.Rows.Count > 0) {
                         if (Process_Id.Enabled) {
-                            Process_Id.SelectedIndex = FunctionClassObj.StringToInt(Dt.Rows[0]["Pid"].ToString());
+                            Process_Id.SelectedValue = FunctionClassObj.StringToInt(Dt.Rows[0]["Pid"].ToString());
                             FunctionClassObj.PopulateComboBox(Campaign_Id, "Campaign_Name", "Campaign_Id", "Campaign_Master", " AND Status ='True' AND ((StartDate <= CONVERT(varchar(10),GETDATE(),101) AND EndDate >= CONVERT(varchar(10),GETDATE(),101)) OR  Campaign_Master.Type = 'Inbound') AND Process_Id = '" + FunctionClassObj.StringToInt(Process_Id.SelectedValue.ToString()) + "' ");
 
+                            Campaign_Id.ClearSelected();
                             Campaign_Id.SelectedValue = FunctionClassObj.ExecuteScalar("SELECT Campaign_Id FROM Campaign_Master WHERE Default_Campaign = 1 AND Process_Id = '" + FunctionClassObj.StringToInt(Process_Id.SelectedValue.ToString()) + "' AND ((StartDate <= CONVERT(varchar(10),GETDATE(),101) AND EndDate >= CONVERT(varchar(10),GETDATE(),101)) OR  Campaign_Master.Type = 'Inbound')");
 
                             if (Campaign_Id.SelectedIndex > 0) {
                                 Campaign_Id.Enabled = false;
                             }
                             else {
+                                Campaign_Id.ClearSelected();
                                 Campaign_Id.SelectedValue = FunctionClassObj.StringToInt(Dt.Rows[0]["Campaign_Id"].ToString());
                             }
 
@@ -238,6 +241,7 @@ namespace GarraVik {
 
                             intValue = FunctionClassObj.ExecuteScalar("SELECT Campaign_Id FROM Campaign_Master WHERE Default_Campaign = 1 AND Process_Id = '" + FunctionClassObj.StringToInt(Process_Id.SelectedValue.ToString()) + "' AND ((StartDate <= CONVERT(varchar(10),GETDATE(),101) AND EndDate >= CONVERT(varchar(10),GETDATE(),101)) OR  Campaign_Master.Type = 'Inbound')");
                             if (intValue > 0) {
+                                Campaign_Id.ClearSelected();
                                 Campaign_Id.SelectedValue = intValue;
                             }
 
@@ -246,6 +250,7 @@ namespace GarraVik {
                             }
                             else {
                                 intValue = FunctionClassObj.StringToInt(Dt.Rows[0]["Campaign_Id"].ToString());
+                                Campaign_Id.ClearSelected();
                                 Campaign_Id.SelectedValue = intValue;
                             }
                             if (Process_Id.SelectedIndex > 0) {
