@@ -15,4 +15,7 @@ INSERT INTO Admin_Agent_Master (Agent_Name, Agent_Pwd, Pid, Campaign_Id, Team_Le
 INSERT INTO Admin_Extention_Master (Extention_No, Computer_Name, Pid, CRM_State, PBX_Login) VALUES ('101', '127.0.0.1', 1, 'AdminLogout', 0)
 INSERT INTO Extention_ACD (Extention_No, Campaign_Id, ACD_Code) VALUES ('101', 4, '6001')
 INSERT INTO Company_Setup (Company_Name, Max_PhoneNo_Length, SMTP_Port, Enable_Ssl) VALUES ('GarraVik', 0, 25, 0)
+INSERT INTO Process_Master (Pid, Field_Name, Field_Type) VALUES (1, 'Mobile_No', 'Phone No')
+INSERT INTO Process_Master (Pid, Field_Name, Field_Type) VALUES (1, 'Customer_Name', 'Text')
+INSERT INTO Process_1_Master (Phone_No, Mobile_No, Customer_Name, ELVARO_InsertDate, ELVARO_FileName) VALUES ('9876500001', '9876500002', 'Asha Rao', GETDATE(), 'Sample')
 GO

@@ -15,6 +15,8 @@ CREATE TABLE Ticket_Response_Log (Log_Id int IDENTITY(1,1) PRIMARY KEY, Log_Date
 CREATE TABLE SMS_Log (Log_Id int IDENTITY(1,1) PRIMARY KEY, Log_Date datetime, Phone_No varchar(20), SMS_Message nvarchar(max),
     Delivery_Status varchar(200), User_Name varchar(50), Pid int)
 CREATE TABLE Process_Master (Pid int NOT NULL, Field_Name varchar(50) NOT NULL, Field_Type varchar(50) NOT NULL)
+CREATE TABLE Process_1_Master (Master_Id int IDENTITY(1,1) PRIMARY KEY, Phone_No varchar(20), Mobile_No varchar(20), Customer_Name varchar(100),
+    ELVARO_InsertDate datetime, ELVARO_FileName varchar(100))
 CREATE TABLE CRM_State_Log (Log_Id int IDENTITY(1,1) PRIMARY KEY, Log_Time datetime, State varchar(50), Extention_No varchar(20),
     Phone_No varchar(20), Unique_Id varchar(50), Agent_Name varchar(50), Pid int, Campaign_Id int, Break_Name varchar(50), Break_Id int)
 GO

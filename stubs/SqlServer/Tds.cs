@@ -151,7 +151,7 @@ class TdsSession
         {
             var r = results[i];
             if (r.Names != null) WriteRows(w, r);
-            Done(w, (error != null || i < results.Count - 1 ? 1 : 0) | (r.Count >= 0 ? 0x10 : 0), r.Count);
+            Done(w, (error != null || i < results.Count - 1 ? 1 : 0) | (r.Count >= 0 ? 0x10 : 0), r.Count, r.Names != null ? 0xC1 : 0xC5);
         }
         if (error != null)
         {
@@ -225,9 +225,10 @@ class TdsSession
         }
     }
 
-    static void Done(BinaryWriter w, int status, long count)
+    // DONE: status (1 more, 2 error, 0x10 count, 0x20 attention), the command (0xC1 SELECT, 0xC5 UPDATE), the row count
+    static void Done(BinaryWriter w, int status, long count, int command = 0)
     {
-        w.Write((byte)0xFD); w.Write((short)status); w.Write((short)0xC1); w.Write(count < 0 ? 0 : count);
+        w.Write((byte)0xFD); w.Write((short)status); w.Write((short)command); w.Write(count < 0 ? 0 : count);
     }
 
     static void BVarChar(BinaryWriter w, string s)
