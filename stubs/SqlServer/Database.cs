@@ -137,8 +137,7 @@ class Database
         else if (kw == "CREATE" && second == "TABLE")
         {
             string table = t[2].Text;
-            var defs = Parts(t, 4, t.Count - 1).Select(d => d[0].Up is "CONSTRAINT" or "PRIMARY" or "UNIQUE" or "FOREIGN" or "CHECK"
-                ? Translate(d) : Column(d));
+            var defs = Parts(t, 4, t.Count - 1).Select(Column);
             Run($"CREATE TABLE {table} ({string.Join(", ", defs)})");
             Stamps(table);
             results.Add(new Result());
@@ -186,7 +185,7 @@ class Database
         if (d.Count > 2 && d[2].Text == "(") end = d.FindIndex(x => x.Text == ")") + 1;
         string size = string.Concat(d.Skip(2).Take(end - 2));
         if (size.Equals("(max)", StringComparison.OrdinalIgnoreCase)) size = "";
-        string rest = Translate(d.Skip(end).Where(x => x.Up != "CLUSTERED" && x.Up != "NONCLUSTERED").ToList());
+        string rest = Translate(d.Skip(end).ToList());
         if (type == "bit") return $"{name} bit text COLLATE BIT {rest}";
         if (type.Contains("date")) return $"{name} {type} text COLLATE DT {rest}";
         if (type.Contains("char") || type.EndsWith("text")) return $"{name} {type}{size} COLLATE NOCASE {rest}";
@@ -202,7 +201,7 @@ class Database
                 Run($"CREATE TRIGGER IF NOT EXISTS [__ts_{table.Trim('[', ']')}_{c}_{ev}] AFTER {ev} ON {table} BEGIN UPDATE {table} SET [{c}] = __ts() WHERE rowid = NEW.rowid; END");
     }
 
-    // T-SQL spellings that SQLite lacks: sys.X, ISNULL, SCOPE_IDENTITY, CONVERT(type, …), DATEDIFF(unit, …),
+    // T-SQL spellings that SQLite lacks: sys.X, ISNULL, SCOPE_IDENTITY, CONVERT(type, …), DATEDIFF(ss, …),
     // TOP n, and INSERT INTO T(cols)(SELECT …).
     static string Translate(List<Token> t)
     {
@@ -403,29 +402,16 @@ class Database
 
     static object DateDiff(string unit, object a, object b)
     {
+        if (!unit.Equals("ss", StringComparison.OrdinalIgnoreCase)) throw new Exception($"'{unit}' is not a recognized datediff option.");
         if (!TryDate(a, out var x) || !TryDate(b, out var y)) return null;
-        long per = unit.ToLowerInvariant() switch
-        {
-            "ss" or "s" or "second" => TimeSpan.TicksPerSecond,
-            "mi" or "n" or "minute" => TimeSpan.TicksPerMinute,
-            "hh" or "hour" => TimeSpan.TicksPerHour,
-            "dd" or "d" or "day" => TimeSpan.TicksPerDay,
-            _ => throw new Exception($"'{unit}' is not a recognized datediff option."),
-        };
-        return y.Ticks / per - x.Ticks / per;
+        return y.Ticks / TimeSpan.TicksPerSecond - x.Ticks / TimeSpan.TicksPerSecond;
     }
 
     static object ConvertTo(string type, object v, int style)
     {
         if (v is DBNull || v == null) return null;
         string s = Convert.ToString(v, Inv);
-        type = type.ToLowerInvariant();
-        if (type.EndsWith("int")) return v is long ? v : (long)Convert.ToDecimal(v is string ? Bit(s) : v, Inv);
-        if (type == "bit") return Bit(s) == "0" ? 0L : 1L;
-        if (type is "decimal" or "numeric" or "float" or "real" or "money") return Convert.ToDouble(v, Inv);
-        if (type.Contains("date")) return DateTime.Parse(s, Inv).ToString(DateFormat);
-        if (style == 101 && TryDate(v, out var d)) return d.ToString("MM/dd/yyyy", Inv);
-        if (style == 103 && TryDate(v, out d)) return d.ToString("dd/MM/yyyy", Inv);
-        return s;
+        if (type.EndsWith("int", StringComparison.OrdinalIgnoreCase)) return v is long ? v : (long)Convert.ToDecimal(v, Inv);
+        return style == 101 && TryDate(v, out var d) ? d.ToString("MM/dd/yyyy", Inv) : s;
     }
 }

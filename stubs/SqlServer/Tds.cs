@@ -111,7 +111,7 @@ class TdsSession
     BinaryWriter Batch()
     {
         pos = BitConverter.ToInt32(msg, 0);
-        return Execute(Encoding.Unicode.GetString(msg, pos, msg.Length - pos), new Dictionary<string, object>(), null);
+        return Execute(Encoding.Unicode.GetString(msg, pos, msg.Length - pos), new Dictionary<string, object>());
     }
 
     BinaryWriter Rpc()
@@ -127,23 +127,17 @@ class TdsSession
             pos++;
             values.Add(new KeyValuePair<string, object>(name.ToLowerInvariant(), Value()));
         }
-        if (!proc.Equals("sp_executesql", StringComparison.OrdinalIgnoreCase))
-            return Execute(null, null, () => db.Call(proc, values.Select(v => v.Value).ToList(), new List<Result>()));
-        var pars = values.Skip(2).ToDictionary(v => v.Key, v => v.Value);
-        return Execute((string)values[0].Value, pars, null);
+        bool executeSql = proc.Equals("sp_executesql", StringComparison.OrdinalIgnoreCase);
+        return Execute(executeSql ? (string)values[0].Value : null, values.Skip(2).ToDictionary(v => v.Key, v => v.Value));
     }
 
-    BinaryWriter Execute(string sql, Dictionary<string, object> pars, Func<List<Result>> call)
+    BinaryWriter Execute(string sql, Dictionary<string, object> pars)
     {
         var results = new List<Result>();
         string error = null;
         lock (db)
         {
-            try
-            {
-                if (call != null) results = call();
-                else db.Execute(sql, pars, results);
-            }
+            try { db.Execute(sql ?? throw new NotSupportedException("Only sp_executesql calls are served."), pars, results); }
             catch (Exception ex) { error = ex.Message; }
         }
         var w = new BinaryWriter(new MemoryStream());

@@ -92,6 +92,8 @@ public class LoginTests
             var login = new Login();
             login.Show();
             var name = Ui.Find<TextBox>(login, "Login_Name");
+            name.Text = "nobody";
+            Ui.Raise(name, "OnLeave");
             name.Text = "olduser";
             Ui.Raise(name, "OnLeave");
             name.Text = "agent2";
@@ -99,7 +101,7 @@ public class LoginTests
             Assert.Equal(3, Ui.Find<ComboBox>(login, "Process_Id").SelectedValue);
             Assert.Equal(4, Ui.Find<ListBox>(login, "Campaign_Id").SelectedValue);
         });
-        Assert.Equal(new[] { "Either agent name not exists or is not active." }, ui.Said);
+        Assert.Equal(new[] { "Either agent name not exists or is not active.", "Either agent name not exists or is not active." }, ui.Said);
     }
 
     [Fact]
