@@ -150,6 +150,7 @@ class Database
                 Run($"ALTER TABLE {table} ADD COLUMN {Column(rest)}");
             else if (action == "ALTER")
             {
+                // SQLite can't change a column's type in place: the column is made anew (last) and its values copied.
                 string col = rest[0].Text;
                 Run($"ALTER TABLE {table} RENAME COLUMN {col} TO __old; ALTER TABLE {table} ADD COLUMN {Column(rest)}; " +
                     $"UPDATE {table} SET {col} = __old; ALTER TABLE {table} DROP COLUMN __old");
