@@ -109,9 +109,14 @@ public class FunctionClass
         DataTable dbt = new DataTable();
 
         odbcCon.Open();
-
-        dbt.Load(odbcCmd.ExecuteReader());
-        odbcCon.Close();
+        try
+        {
+            dbt.Load(odbcCmd.ExecuteReader());
+        }
+        finally
+        {
+            odbcCon.Close();
+        }
 
         return dbt;
     }
@@ -487,7 +492,9 @@ public class FunctionClass
                     return 0;
                 }
             }
-            return Convert.ToDecimal(Value);
+            decimal result;
+            decimal.TryParse(Value, out result);
+            return result;
         }
         else
         {
@@ -508,7 +515,9 @@ public class FunctionClass
                     return 0;
                 }
             }
-            return Convert.ToInt32(Value);
+            int result;
+            int.TryParse(Value, out result);
+            return result;
         }
         else
         {
@@ -754,6 +763,10 @@ public class FunctionClass
                         break;
 
                     default:
+                        if (temp == "")
+                            strDateTmp = "NULL";
+                        else
+                            strDateTmp = "'" + EscapeSql(temp) + "'";
                         break;
                 }
                 if (strValue == "")
@@ -1064,7 +1077,7 @@ public class FunctionClass
         {
             if (!string.IsNullOrEmpty(emailServer))
             {
-                ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3;
+                ServicePointManager.SecurityProtocol = SecurityProtocolType.SystemDefault;
                 MailMessage message = new MailMessage();
 
                 message.To.Add(emailTo);
@@ -1075,7 +1088,7 @@ public class FunctionClass
                 SmtpClient mailClient = new SmtpClient();
                 mailClient.Host = emailServer;
                 mailClient.Credentials = new NetworkCredential(userName, password);
-                if (Convert.ToBoolean(dtPort.Rows[0]["Enable_Ssl"]) && dtPort.Rows[0]["Enable_Ssl"] != null)
+                if (dtPort.Rows[0]["Enable_Ssl"] != DBNull.Value && Convert.ToBoolean(dtPort.Rows[0]["Enable_Ssl"]))
                 {
                     mailClient.EnableSsl = true;
                 }
@@ -1098,7 +1111,7 @@ public class FunctionClass
         {
             if (!string.IsNullOrEmpty(emailServer))
             {
-                ServicePointManager.SecurityProtocol = SecurityProtocolType.Ssl3;
+                ServicePointManager.SecurityProtocol = SecurityProtocolType.SystemDefault;
                 MailMessage message = new MailMessage();
 
                 message.To.Add(emailTo);
@@ -1162,7 +1175,7 @@ public class FunctionClass
             }
             else
             {
-                string APICall = string.Format(APIString, phoneNo, SMS);
+                string APICall = string.Format(APIString, phoneNo, Uri.EscapeDataString(SMS));
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(APICall);
                 HttpWebResponse response = (HttpWebResponse)request.GetResponse();
                 requestReader = new StreamReader(response.GetResponseStream());

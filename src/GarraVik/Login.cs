@@ -177,6 +177,7 @@ namespace GarraVik {
                     frmMain frmNext = new frmMain();
                     frmNext.Owner = this;
                     frmNext.ShowDialog();
+                    frmNext.Dispose();
                 }
                 else {
                     MessageBox.Show("Please check Wrong Agent Name or Password !!");

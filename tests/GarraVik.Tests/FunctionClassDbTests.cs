@@ -92,20 +92,21 @@ public class FunctionClassDbTests
     public void RecordHelpersFollowTheTimestampOfEachRow()
     {
         fc.DropTable("Test_Record");
-        fc.ExecuteCommand("CREATE TABLE Test_Record (Rec_Id int, Rec_Name varchar(50), Amount decimal(18,2), Rec_Date datetime, Qty int, time_stamp timestamp)");
+        fc.ExecuteCommand("CREATE TABLE Test_Record (Rec_Id int, Rec_Name varchar(50), Amount decimal(18,2), Rec_Date datetime, Qty int, Active bit, time_stamp timestamp)");
         Assert.Equal(1, fc.GenerateNewRecId("Test_Record", "Rec_Id"));
         var sub = new DataTable();
         sub.Columns.Add("Rec_Name");
         sub.Columns.Add("Amount", typeof(decimal));
         sub.Columns.Add("Rec_Date", typeof(DateTime));
         sub.Columns.Add("Qty", typeof(int));
-        sub.Rows.Add("O'Brien", 12.5m, new DateTime(2026, 12, 13), 3);
-        sub.Rows.Add("", null, null, null);
-        sub.Rows.Add("Left out", 1m, null, 9);
+        sub.Columns.Add("Active", typeof(bool));
+        sub.Rows.Add("O'Brien", 12.5m, new DateTime(2026, 12, 13), 3, true);
+        sub.Rows.Add("", null, null, null, null);
+        sub.Rows.Add("Left out", 1m, null, 9, false);
         fc.InsertSubRecords("Test_Record", sub, "Qty IS NULL OR Qty < 5", "Rec_Id", "7");
-        var rows = fc.GetData("SELECT Rec_Id, Rec_Name, Amount, Rec_Date, Qty FROM Test_Record ORDER BY Rec_Name DESC").Rows;
-        Assert.Equal(new object[] { 7, "O'Brien", 12.5m, new DateTime(2026, 12, 13), 3 }, rows[0].ItemArray);
-        Assert.Equal(new object[] { 7, "", 0m, DBNull.Value, 0 }, rows[1].ItemArray);
+        var rows = fc.GetData("SELECT Rec_Id, Rec_Name, Amount, Rec_Date, Qty, Active FROM Test_Record ORDER BY Rec_Name DESC").Rows;
+        Assert.Equal(new object[] { 7, "O'Brien", 12.5m, new DateTime(2026, 12, 13), 3, true }, rows[0].ItemArray);
+        Assert.Equal(new object[] { 7, "", 0m, DBNull.Value, 0, DBNull.Value }, rows[1].ItemArray);
         Assert.Equal(2, rows.Count);
         Assert.Equal(8, fc.GenerateNewRecId("Test_Record", "Rec_Id"));
 

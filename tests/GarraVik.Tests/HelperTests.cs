@@ -34,9 +34,11 @@ public class HelperTests
         Assert.Equal(-12.5m, fc.StringToDecimal("-12.5"));
         Assert.Equal(0m, fc.StringToDecimal("12a"));
         Assert.Equal(0m, fc.StringToDecimal(""));
+        Assert.Equal(0m, fc.StringToDecimal("-"));
         Assert.Equal(42, fc.StringToInt(" 42 "));
         Assert.Equal(0, fc.StringToInt("4 2"));
         Assert.Equal(0, fc.StringToInt(""));
+        Assert.Equal(0, fc.StringToInt("1.5"));
         Assert.Equal(255, fc.HexToInt("ff"));
     }
 

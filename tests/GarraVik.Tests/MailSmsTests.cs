@@ -60,6 +60,9 @@ public class MailSmsTests
             Assert.Contains("Subject: Ticket 7", heard.ToString());
         }
         lock (second) Assert.Contains("RCPT TO:<boss@example.com>", second.ToString());
+        Assert.NotEqual(SecurityProtocolType.Ssl3, ServicePointManager.SecurityProtocol);
+        StandIn.Exec("UPDATE Company_Setup SET SMTP_Port = @p0, Enable_Ssl = NULL", Smtp(new StringBuilder()));
+        Assert.Equal("E-Mail has been sent successfully.", fc.SendMail("agent@example.com", "crm@example.com", "Ticket 8", "Open", "127.0.0.1", false, "crm", "pw"));
         Assert.NotEqual("E-Mail has been sent successfully.", fc.SendMail("not an address", "crm@example.com", "x", "y", "127.0.0.1", "crm", "pw", "1", false));
     }
 
@@ -68,8 +71,8 @@ public class MailSmsTests
     {
         var heard = new StringBuilder();
         int port = Listen(null, line => line == "" ? "HTTP/1.0 200 OK\r\nContent-Length: 12\r\n\r\nMessage Sent" : null, heard);
-        Assert.Equal("SMS has been sent successfully.", fc.SendSMS("http://127.0.0.1:" + port + "/send?to={0}&text={1}", "9876543210", "Hello"));
-        lock (heard) Assert.StartsWith("GET /send?to=9876543210&text=Hello ", heard.ToString());
+        Assert.Equal("SMS has been sent successfully.", fc.SendSMS("http://127.0.0.1:" + port + "/send?to={0}&text={1}", "9876543210", "Hello & bye"));
+        lock (heard) Assert.StartsWith("GET /send?to=9876543210&text=Hello%20%26%20bye ", heard.ToString());
         port = Listen(null, line => line == "" ? "HTTP/1.0 200 OK\r\nContent-Length: 13\r\n\r\nInvalid phone" : null, heard);
         Assert.Equal("Invalid phone", fc.SendSMS("http://127.0.0.1:" + port + "/send?to={0}&text={1}", "98", "Hello"));
         Assert.Equal("Invalid API String or Phone No", fc.SendSMS("http://127.0.0.1/send?to={0}", "", "Hello"));
