@@ -432,10 +432,10 @@ public class FunctionClass
 
     public bool IsDecimal(string Value)
     {
-        decimal IntStore;
+        decimal decimalValue;
         bool flag;
 
-        if (Decimal.TryParse(Value, out IntStore))
+        if (Decimal.TryParse(Value, out decimalValue))
         {
             flag = true;
         }
@@ -684,7 +684,7 @@ public class FunctionClass
     public void InsertSubRecords(string dbTableName, DataTable dtSubRecords, string condition, string primaryFieldName, string primaryValue)
     {
 
-        string strInsert = "", strColumn = "", strValue = "", strDateTmp = "";
+        string strInsert = "", strColumn = "", strValue = "", strColumnValue = "";
         string temp = string.Empty;
 
         dtSubRecords = FilterRecords(dtSubRecords, condition);
@@ -722,60 +722,60 @@ public class FunctionClass
 
                     case "System.Int16":
                         if (temp == "")
-                            strDateTmp = "0";
+                            strColumnValue = "0";
                         else
-                            strDateTmp = temp;
+                            strColumnValue = temp;
                         break;
 
                     case "System.Int32":
                         if (temp == "")
-                            strDateTmp = "0";
+                            strColumnValue = "0";
                         else
-                            strDateTmp = temp;
+                            strColumnValue = temp;
                         break;
 
                     case "System.Int64":
                         if (temp == "")
-                            strDateTmp = "0";
+                            strColumnValue = "0";
                         else
-                            strDateTmp = temp;
+                            strColumnValue = temp;
                         break;
 
                     case "System.Decimal":
                         if (temp == "")
-                            strDateTmp = "0";
+                            strColumnValue = "0";
                         else
-                            strDateTmp = temp;
+                            strColumnValue = temp;
                         break;
 
                     case "System.String":
                         if (temp == "")
-                            strDateTmp = "''";
+                            strColumnValue = "''";
                         else
-                            strDateTmp = "'" + EscapeSql(temp) + "'";
+                            strColumnValue = "'" + EscapeSql(temp) + "'";
                         break;
 
                     case "System.DateTime":
                         if (temp == "")
-                            strDateTmp = System.Data.SqlTypes.SqlDateTime.Null.ToString();
+                            strColumnValue = System.Data.SqlTypes.SqlDateTime.Null.ToString();
                         else
-                            strDateTmp = "'" + DateTime.Parse(temp).ToString("MM/dd/yyyy") + "'";
+                            strColumnValue = "'" + DateTime.Parse(temp).ToString("MM/dd/yyyy") + "'";
                         break;
 
                     default:
                         if (temp == "")
-                            strDateTmp = "NULL";
+                            strColumnValue = "NULL";
                         else
-                            strDateTmp = "'" + EscapeSql(temp) + "'";
+                            strColumnValue = "'" + EscapeSql(temp) + "'";
                         break;
                 }
                 if (strValue == "")
                 {
-                    strValue = strDateTmp;
+                    strValue = strColumnValue;
                 }
                 else
                 {
-                    strValue += "," + strDateTmp;
+                    strValue += "," + strColumnValue;
                 }
             }
 
