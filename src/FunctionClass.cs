@@ -163,7 +163,7 @@ public class FunctionClass
             {
                 OpenConnection();
                 command = new SqlCommand(sqlString, con);
-                rtn_rec_affected = Convert.ToInt32(command.ExecuteNonQuery());
+                rtn_rec_affected = command.ExecuteNonQuery();
                 isSuccess = true;
             }
             catch (SqlException sqlexc)
@@ -698,11 +698,11 @@ public class FunctionClass
         {
             if (strColumn == "")
             {
-                strColumn = "[" + dtSubRecords.Columns[colLoopCnt].ColumnName.ToString() + "]";
+                strColumn = "[" + dtSubRecords.Columns[colLoopCnt].ColumnName + "]";
             }
             else
             {
-                strColumn += ", [" + dtSubRecords.Columns[colLoopCnt].ColumnName.ToString() + "]";
+                strColumn += ", [" + dtSubRecords.Columns[colLoopCnt].ColumnName + "]";
             }
         }
 

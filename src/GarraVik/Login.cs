@@ -45,7 +45,7 @@ namespace GarraVik {
                     Application.Exit();
                 }
 
-                if (!string.IsNullOrEmpty(ConfigurationManager.AppSettings["IsAgentAutoLogOut"]) && ConfigurationManager.AppSettings["IsAgentAutoLogOut"].ToString().ToLower() == "true") {
+                if (!string.IsNullOrEmpty(ConfigurationManager.AppSettings["IsAgentAutoLogOut"]) && ConfigurationManager.AppSettings["IsAgentAutoLogOut"].ToLower() == "true") {
                     IsAgentAutoLogOut = true;
                 }
                 if (IsAgentAutoLogOut) {
@@ -80,8 +80,8 @@ namespace GarraVik {
 
         private void GetIP() {
             string LogPath = Directory.GetCurrentDirectory();
-            if (!string.IsNullOrEmpty(Convert.ToString(ConfigurationManager.AppSettings["TracingFolder"]))) {
-                LogPath = ConfigurationManager.AppSettings["TracingFolder"].ToString();
+            if (!string.IsNullOrEmpty(ConfigurationManager.AppSettings["TracingFolder"])) {
+                LogPath = ConfigurationManager.AppSettings["TracingFolder"];
             }
 
             string strHostName = Dns.GetHostName();
