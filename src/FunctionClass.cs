@@ -335,7 +335,6 @@ public class FunctionClass
                 dt = dt.Substring(0, dt.IndexOf(' '));
             }
             string[] ret = dt.Split('/');
-            dt.Replace('/', ' ');
 
             return ret[1] + "/" + ret[0] + "/" + ret[2];
         }
@@ -382,10 +381,9 @@ public class FunctionClass
     public bool CheckTimeStamp(string tableName, int rowId)
     {
 
-        DataTable dt = new DataTable();
         string sqlString = "Select Count(*) as cnt from " + tableName + " where Convert(int, time_stamp) = " + rowId;
 
-        dt = GetData(sqlString);
+        DataTable dt = GetData(sqlString);
         int result = Convert.ToInt32(dt.Rows[0][0].ToString());
 
         if (result == 0)
@@ -614,10 +612,9 @@ public class FunctionClass
     /// <returns>new id with min value 1 if there is not records</returns>
     public int GenerateNewRecId(string tableName, string fieldName)
     {
-        DataTable dt = new DataTable();
         try
         {
-            dt = GetData("Select Max(" + fieldName + ") as MaxNo from " + tableName);
+            DataTable dt = GetData("Select Max(" + fieldName + ") as MaxNo from " + tableName);
             if (dt.Rows[0][0].ToString() == "")
             {
                 return 1;
@@ -1071,8 +1068,7 @@ public class FunctionClass
     }
     public string SendMail(string emailTo, string emailFrom, string subject, string content, string emailServer, bool isPasswordRequired, string userName, string password)
     {
-        DataTable dtPort = new DataTable();
-        dtPort = GetData("Select Top 1 SMTP_Port,Enable_Ssl FROM Company_Setup");
+        DataTable dtPort = GetData("Select Top 1 SMTP_Port,Enable_Ssl FROM Company_Setup");
         try
         {
             if (!string.IsNullOrEmpty(emailServer))
